@@ -10,14 +10,8 @@ using FunctionalEyeglasses;
 using RimWorld;
 using Verse;
 
-if (args.Length != 2 || !float.TryParse(args[0], out float level) || !float.TryParse(args[1], out float correction))
-{
-	Console.WriteLine("usage: example LEVEL CORRECTION (e.g. 0.4 0.5)");
-	return 1;
-}
 LoadedModManager.LoadMod(Path.Combine(AppContext.BaseDirectory, "../../../.."));
-Run(level, correction);
-return 0;
+Run(float.Parse(args[0]), float.Parse(args[1]));
 
 // Touches the mod's types only once the loader has loaded them.
 static void Run(float level, float correction)

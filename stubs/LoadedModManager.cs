@@ -21,7 +21,7 @@ namespace Verse
 			Dictionary<string, Def> defs = new();
 			List<Action> crossRefs = new();
 			IEnumerable<XElement> ReadXml(params string[] path) => Directory.GetFiles(Path.Combine(folder, Path.Combine(path)), "*.xml", SearchOption.AllDirectories).SelectMany(file => XDocument.Load(file).Root.Elements());
-			Type TypeNamed(string name) => types.First(t => t.Name == name || t.FullName == name);
+			Type TypeNamed(string name) => types.First(t => t.Name == name);
 			object Make(XElement element, Type type)
 			{
 				object obj = Activator.CreateInstance(type);

@@ -56,7 +56,7 @@ namespace Verse
 	public class Hediff
 	{
 		public HediffStage CurStage;
-		public float Severity = 1f;
+		public float Severity;
 	}
 
 	public class HediffStage

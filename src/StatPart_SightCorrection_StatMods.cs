@@ -45,7 +45,7 @@ namespace FunctionalEyeglasses
 				float num = 1f;
 				float num2 = 0f;
 				// Genes count only when Biotech is active and the pawn has some. Each conditional
-				// affecter's offsets and factors are added as well.
+				// affecter that applies adds its offsets and factors as well.
 				if (ModsConfig.BiotechActive && !pawn.genes.GenesListForReading.NullOrEmpty())
 				{
 					foreach (Gene item in pawn.genes.GenesListForReading)
@@ -69,6 +69,10 @@ namespace FunctionalEyeglasses
 						}
 						foreach (ConditionalStatAffecter conditionalStatAffecter in def.conditionalStatAffecters)
 						{
+							if (!conditionalStatAffecter.Applies(StatRequest.For(pawn)))
+							{
+								continue;
+							}
 							if (!conditionalStatAffecter.statOffsets.NullOrEmpty())
 							{
 								num2 += conditionalStatAffecter.statOffsets.GetStatOffsetFromList(parentStat);

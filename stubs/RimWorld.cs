@@ -88,6 +88,9 @@ namespace RimWorld
 	{
 		public List<StatModifier> statOffsets;
 		public List<StatModifier> statFactors;
+		public bool ConditionMet = true;
+
+		public bool Applies(StatRequest req) => ConditionMet;
 	}
 
 	public class GeneDef : Def

@@ -98,11 +98,11 @@ public class JobTests
 	}
 
 	[Fact]
-	public void StatModsCountsActiveGenesAndAffectersOnlyWithBiotechAndNothingAtOne()
+	public void StatModsCountsActiveGenesAndMetAffectersOnlyWithBiotechAndNothingAtOne()
 	{
 		StatDef stat = Stat(new StatPart_SightCorrection_StatMods());
 		Pawn pawn = PawnWith(1f, 0.5f);
-		pawn.genes.GenesListForReading.Add(new() { def = new() { statFactors = Mods(stat, 0.5f), conditionalStatAffecters = [new() { statOffsets = Mods(stat, -0.2f) }] } });
+		pawn.genes.GenesListForReading.Add(new() { def = new() { statFactors = Mods(stat, 0.5f), conditionalStatAffecters = [new() { statOffsets = Mods(stat, -0.2f) }, new() { ConditionMet = false, statOffsets = Mods(stat, -0.2f) }] } });
 		pawn.genes.GenesListForReading.Add(new() { Active = false, def = new() { statFactors = Mods(stat, 0.1f) } });
 		Assert.Equal(1f, pawn.GetStatValue(stat));
 		Assert.Null(stat.parts[0].ExplanationPart(StatRequest.For(pawn)));

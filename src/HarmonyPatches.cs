@@ -5,6 +5,7 @@
  * with a fresh list and appends the text of each eyewear impactor it finds.
  */
 using System.Collections.Generic;
+using System.Text;
 using HarmonyLib;
 using RimWorld;
 using UnityEngine;
@@ -53,11 +54,11 @@ namespace FunctionalEyeglasses
 			{
 				return;
 			}
-			System.Text.StringBuilder stringBuilder = new System.Text.StringBuilder(__result);
+			StringBuilder stringBuilder = new StringBuilder(__result);
 			List<PawnCapacityUtility.CapacityImpactor> list = new List<PawnCapacityUtility.CapacityImpactor>();
 			// The tooltip text is already built at this point, so recalculating with a new list is
 			// how the eyewear impactors are collected.
-			float num = PawnCapacityUtility.CalculateCapacityLevel(pawn.health.hediffSet, capacity, list);
+			PawnCapacityUtility.CalculateCapacityLevel(pawn.health.hediffSet, capacity, list);
 			for (int i = 0; i < list.Count; i++)
 			{
 				if (list[i] is CapacityImpactorEyeglasses)

@@ -13,7 +13,7 @@ namespace FunctionalEyeglasses
 	{
 		public override void TransformValue(StatRequest req, ref float val)
 		{
-			if (TryGetSightCorrection(req.Thing, out var sightCorrection, out var offset, val))
+			if (TryGetSightCorrection(req.Thing, out _, out var offset, val))
 			{
 				val += offset;
 			}

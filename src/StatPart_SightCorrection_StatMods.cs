@@ -15,7 +15,7 @@ namespace FunctionalEyeglasses
 	{
 		public override void TransformValue(StatRequest req, ref float val)
 		{
-			if (TryGetSightCorrectionStatMods(req.Thing, out var sightCorrection, out var offset))
+			if (TryGetSightCorrectionStatMods(req.Thing, out _, out var offset))
 			{
 				val += offset;
 			}

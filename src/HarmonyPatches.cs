@@ -37,14 +37,14 @@ namespace FunctionalEyeglasses
 			{
 				// The bonus fills that share of the missing sight; for example, 0.4 with
 				// correction 0.5 becomes 0.7.
-				float num = Mathf.Lerp(0f, 1f - __result, statValue);
+				float bonus = Mathf.Lerp(0f, 1f - __result, statValue);
 				impactors?.Add(new CapacityImpactorEyeglasses
 				{
 					originalValue = __result,
 					sightCorrection = statValue,
-					compensateValue = num
+					compensateValue = bonus
 				});
-				__result += num;
+				__result += bonus;
 			}
 		}
 

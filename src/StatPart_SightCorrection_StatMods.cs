@@ -42,26 +42,26 @@ namespace FunctionalEyeglasses
 					offset = 0f;
 					return false;
 				}
-				float num = 1f;
-				float num2 = 0f;
+				float factor = 1f;
+				float offsetSum = 0f;
 				// Genes count only when Biotech is active and the pawn has some. Each conditional
 				// affecter that applies adds its offsets and factors as well.
 				if (ModsConfig.BiotechActive && !pawn.genes.GenesListForReading.NullOrEmpty())
 				{
-					foreach (Gene item in pawn.genes.GenesListForReading)
+					foreach (Gene gene in pawn.genes.GenesListForReading)
 					{
-						if (!item.Active)
+						if (!gene.Active)
 						{
 							continue;
 						}
-						GeneDef def = item.def;
+						GeneDef def = gene.def;
 						if (!def.statOffsets.NullOrEmpty())
 						{
-							num2 += def.statOffsets.GetStatOffsetFromList(parentStat);
+							offsetSum += def.statOffsets.GetStatOffsetFromList(parentStat);
 						}
 						if (!def.statFactors.NullOrEmpty())
 						{
-							num *= def.statFactors.GetStatFactorFromList(parentStat);
+							factor *= def.statFactors.GetStatFactorFromList(parentStat);
 						}
 						if (def.conditionalStatAffecters.NullOrEmpty())
 						{
@@ -75,26 +75,26 @@ namespace FunctionalEyeglasses
 							}
 							if (!conditionalStatAffecter.statOffsets.NullOrEmpty())
 							{
-								num2 += conditionalStatAffecter.statOffsets.GetStatOffsetFromList(parentStat);
+								offsetSum += conditionalStatAffecter.statOffsets.GetStatOffsetFromList(parentStat);
 							}
 							if (!conditionalStatAffecter.statFactors.NullOrEmpty())
 							{
-								num *= conditionalStatAffecter.statFactors.GetStatFactorFromList(parentStat);
+								factor *= conditionalStatAffecter.statFactors.GetStatFactorFromList(parentStat);
 							}
 						}
 					}
 				}
 				// Life-stage modifiers apply to every pawn that reaches this point.
-				num *= pawn.ageTracker.CurLifeStage.statFactors.GetStatFactorFromList(parentStat);
-				num2 += pawn.ageTracker.CurLifeStage.statOffsets.GetStatOffsetFromList(parentStat);
+				factor *= pawn.ageTracker.CurLifeStage.statFactors.GetStatFactorFromList(parentStat);
+				offsetSum += pawn.ageTracker.CurLifeStage.statOffsets.GetStatOffsetFromList(parentStat);
 				if (pawn.story?.traits != null)
 				{
-					foreach (Trait allTrait in pawn.story.traits.allTraits)
+					foreach (Trait trait in pawn.story.traits.allTraits)
 					{
-						if (!allTrait.Suppressed)
+						if (!trait.Suppressed)
 						{
-							num2 += allTrait.OffsetOfStat(parentStat);
-							num *= allTrait.MultiplierOfStat(parentStat);
+							offsetSum += trait.OffsetOfStat(parentStat);
+							factor *= trait.MultiplierOfStat(parentStat);
 						}
 					}
 				}
@@ -106,16 +106,16 @@ namespace FunctionalEyeglasses
 						// stage offsets and factors by severity.
 						if (hediff != null && hediff.CurStage != null)
 						{
-							num2 += HediffStatsUtility.GetStatOffsetForSeverity(parentStat, hediff.CurStage, pawn, hediff.Severity);
-							num *= HediffStatsUtility.GetStatFactorForSeverity(parentStat, hediff.CurStage, pawn, hediff.Severity);
+							offsetSum += HediffStatsUtility.GetStatOffsetForSeverity(parentStat, hediff.CurStage, pawn, hediff.Severity);
+							factor *= HediffStatsUtility.GetStatFactorForSeverity(parentStat, hediff.CurStage, pawn, hediff.Severity);
 						}
 					}
 				}
 				// Offsets are added before factors multiply. For example, offsets of -0.2 and
 				// factors of 0.5 give (1 - 0.2) × 0.5 = 0.4, and a correction of 0.5 then adds
 				// 0.3.
-				originalValue += num2;
-				originalValue *= num;
+				originalValue += offsetSum;
+				originalValue *= factor;
 				if (originalValue >= 1f)
 				{
 					offset = 0f;
